@@ -1,0 +1,7 @@
+namespace Flashcards.Core.Models
+{
+    public class Question
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lorvinix.Flashcards.Core
+{
+	public enum StackKind
+	{
+		Tutorial,
+		Normal
+	}
+}
