@@ -17,9 +17,10 @@ namespace FlashCards
 
             int digits = Random.Next(0, 3);
 
-            // The answer is the ToString of the rounded double, so trailing zeros vanish. For
-            // example, 2.96 to the nearest tenth expects "3", not "3.0".
-            double result = Math.Round(z, digits, MidpointRounding.AwayFromZero);
+            // Rounded as the decimal shown, since a double such as 1.005 lies just below its half. The
+            // answer is the ToString of the rounded double, so trailing zeros vanish. For example,
+            // 2.96 to the nearest tenth expects "3", not "3.0".
+            double result = (double)Math.Round((decimal)z, digits, MidpointRounding.AwayFromZero);
 
             string whatToRoundTo;
             switch (digits)
