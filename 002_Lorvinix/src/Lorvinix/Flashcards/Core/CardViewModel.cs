@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Net;
 using System.Windows.Input;
 using Libronix.Utility;
-using Libronix.Utility.Json;
 using Libronix.Utility.Net;
 using MvvmCross.Core.ViewModels;
 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Libronix.DigitalLibrary.Documents.MemorizationUtility;
 using Libronix.Globalization;
 using Libronix.Utility;
-using Libronix.Utility.Json;
 using Libronix.Utility.Logging;
 using Libronix.Utility.Net;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Sytato.Utility;
-using Sytato.Utility.Logging;
+using Libronix.Utility;
+using Libronix.Utility.Logging;
 using Lorvinix.Mobile;
 using MvvmCross.Core.ViewModels;
 

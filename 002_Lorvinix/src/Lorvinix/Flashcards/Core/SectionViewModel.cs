@@ -1,5 +1,5 @@
-using Sytato.Globalization;
-using Sytato.Utility;
+using Libronix.Globalization;
+using Libronix.Utility;
 using Lorvinix.Flashcards.Models;
 using MvvmCross.Core.ViewModels;
 

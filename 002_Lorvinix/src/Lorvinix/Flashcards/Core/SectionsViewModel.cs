@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Threading;
-using Sytato.Globalization;
-using Sytato.Utility;
-using Sytato.Utility.Logging;
+using Libronix.Globalization;
+using Libronix.Utility;
+using Libronix.Utility.Logging;
 using Lorvinix.Flashcards.Models;
 using MvvmCross.Core.ViewModels;
 

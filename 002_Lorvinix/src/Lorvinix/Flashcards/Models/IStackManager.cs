@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Sytato.DigitalLibrary.Documents.MemorizationUtility;
+using Libronix.DigitalLibrary.Documents.MemorizationUtility;
 
 namespace Lorvinix.Flashcards.Models
 {
