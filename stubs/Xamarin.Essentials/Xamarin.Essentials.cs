@@ -70,6 +70,9 @@ namespace Xamarin.Essentials
         const string BuildsKey = "VersionTracking.Builds";
         static bool? isFirstLaunchForCurrentBuild;
 
+        /// <summary>Starts tracking: the app calls it early at each launch.</summary>
+        public static void Track() => _ = IsFirstLaunchForCurrentBuild;
+
         /// <summary>
         /// Read once a process, as one launch: true while the current build is not among the builds
         /// seen before, which are kept in Preferences.

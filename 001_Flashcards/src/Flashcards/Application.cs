@@ -15,6 +15,7 @@ using TinyIoC;
 using Flashcards.Core.Services;
 using Flashcards.Core.Utility;
 using Flashcards.Core;
+using Xamarin.Essentials;
 
 namespace Flashcards
 {
@@ -38,6 +39,10 @@ namespace Flashcards
         public override void OnCreate()
         {
             base.OnCreate();
+
+            // Version tracking must start early at each launch, so that a later launch of this
+            // build sees that the first one has been.
+            VersionTracking.Track();
 
             //This is the persistence context
             DSPersistence dsPersistence = new DSPersistence();

@@ -79,6 +79,8 @@ namespace Flashcards.Views
         private void BtnContinue_Click(object sender, EventArgs e)
         {
             Session.Current = Settings.SavedSession;
+            // Study opens on the question after Position: step back to the one that was saved on.
+            Session.Current.Position--;
 
             StartActivity(typeof(StudyActivity));
         }

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Android.Content;
+using Flashcards.Droid;
 using Android.Graphics;
 using TinyIoC;
 
