@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Libronix.DigitalLibrary.Documents;
 using Libronix.DigitalLibrary.Documents.MemorizationUtility;
 using Libronix.DigitalLibrary.Documents.WordList;
+using Libronix.Utility;
 using Libronix.Utility.Preferences;
 using Libronix.Utility.Logging;
 using Lorvinix.Flashcards.Models;
