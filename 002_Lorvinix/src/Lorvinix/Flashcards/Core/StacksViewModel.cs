@@ -32,7 +32,7 @@ namespace Lorvinix.Flashcards.Core
 		List<StackViewModel> m_allStackInfos;
 		string m_searchTextField;
 		int m_selectedItem;
-		int m_shouldToast;
+		int m_shouldToast = -1;
 
 		List<StackViewModel> m_visibleStackViewModels;
 		readonly UserSettingsModel m_userSettings;
