@@ -1,10 +1,17 @@
 /*
  * Part of the MvvmCross console platform: the platform services that a phone would register.
  * Files are kept in the app's storage folder; a picture is chosen, or taken, by giving a picture
- * file's path at the prompt; a web page is shown by printing its address.
+ * file's path at the prompt; a web page is shown by printing its address. For the maker's mobile
+ * library: a confirmation is a prompt whose answer is the next line (the OK button's text, or "ok",
+ * "yes", chooses OK, anything else the other button); the console is always connected and always
+ * in the foreground.
  */
 using System;
 using System.IO;
+using System.Threading.Tasks;
+using Lorvinix.Mobile;
+using Lorvinix.Mobile.Lifecycle;
+using Lorvinix.Mobile.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using MvvmCross.Plugins.File;
@@ -21,7 +28,9 @@ namespace MvvmCross.Console
             Mvx.RegisterSingleton<IMvxFileStore>(new FileStore());
             Mvx.RegisterSingleton<IMvxPictureChooserTask>(new PictureChooser());
             Mvx.RegisterSingleton<IMvxWebBrowserTask>(new WebBrowser());
-            RegisterAppServices();
+            Mvx.RegisterSingleton<IUserInteraction>(new UserInteraction());
+            Mvx.RegisterSingleton<INetworkConnectivityService>(new NetworkConnectivity());
+            Mvx.RegisterSingleton<IApplicationLifecycle>(new ApplicationLifecycle());
         }
     }
 
@@ -62,5 +71,24 @@ namespace MvvmCross.Console
     sealed class WebBrowser : IMvxWebBrowserTask
     {
         public void ShowWebPage(string url) => ConsolePlatform.Show("page: " + url);
+    }
+
+    sealed class UserInteraction : IUserInteraction
+    {
+        public Task<bool> ConfirmAsync(string message, string title, string okButton, string cancelButton)
+        {
+            var answer = new TaskCompletionSource<bool>();
+            ConsolePlatform.Ask($"prompt: {title}: {message} [{okButton}] [{cancelButton}]", line =>
+                answer.SetResult(line.Equals(okButton, StringComparison.OrdinalIgnoreCase) || line.Equals("ok", StringComparison.OrdinalIgnoreCase) || line.Equals("yes", StringComparison.OrdinalIgnoreCase)));
+            return answer.Task;
+        }
+    }
+
+    sealed class NetworkConnectivity : INetworkConnectivityService
+    {
+    }
+
+    sealed class ApplicationLifecycle : IApplicationLifecycle
+    {
     }
 }

@@ -20,15 +20,6 @@ namespace MvvmCross.Console
 
         public override void Post(SendOrPostCallback d, object state) => m_queue.Add((d, state));
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            using (var done = new ManualResetEventSlim())
-            {
-                Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                done.Wait();
-            }
-        }
-
         public override void OperationStarted() => Interlocked.Increment(ref m_operations);
 
         public override void OperationCompleted() => Interlocked.Decrement(ref m_operations);
