@@ -64,6 +64,15 @@ public class QuestionGeneratorTests
             generator.NextQuestion(false);
             Assert.StartsWith("7 x ", (string)generator.QuestionPreview.Question);
         }
+
+        // Play with no table checked keeps the tables 1 to 9.
+        generator = new MultiplicationQuestionGenerator();
+        generator.SetMultiples(new int[0]);
+        for (int i = 0; i < Draws; i++)
+        {
+            generator.NextQuestion(false);
+            Assert.Matches(@"^[1-9] x ", (string)generator.Question.Question);
+        }
     }
 
     [Fact]

@@ -172,7 +172,8 @@ namespace FlashCards
         {
             // Checked on every keystroke with an exact string match. For "7 x 4=", typing "2" does
             // nothing, while "28" flips the card and scores; spaces or a leading zero never match.
-            if (textBoxAnswer.Text == QuestionGenerator.Question.Answer.ToString())
+            // Once the answer side is up, by typing or by a click, the card scores no more.
+            if (!questionFlashCard.IsAnswerShown && textBoxAnswer.Text == QuestionGenerator.Question.Answer.ToString())
             {
                 doCorrectAnswer();
             }

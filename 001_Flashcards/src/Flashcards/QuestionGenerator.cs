@@ -133,7 +133,12 @@ namespace FlashCards
 
         public void SetMultiples(int[] multiples)
         {
-            _multiples = multiples;
+            // An empty choice, such as the picker's play button with no table checked, keeps the
+            // tables already set.
+            if (multiples.Length > 0)
+            {
+                _multiples = multiples;
+            }
             // Drops the preview built from the old tables. After switching from 1 to 9 to {7},
             // both the new question and the new preview are 7 x something.
             QuestionPreview = null;
