@@ -55,7 +55,7 @@ public class DSPersistence
     public long GetUniqueId()
     {
         long dateComponent = 0;
-        long.TryParse(DateTime.Now.ToString("MMddhhmmssFFF"), out dateComponent);
+        long.TryParse(DateTime.Now.ToString("MMddHHmmssfff"), out dateComponent);
         return dateComponent + new Random().Next(99);
     }
 
