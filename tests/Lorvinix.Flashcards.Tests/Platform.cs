@@ -120,6 +120,21 @@ public abstract class AppTest : IMvxViewPresenter, IUserInteraction, IMvxWebBrow
     /// <summary>Waits for what the app does in the background.</summary>
     protected static void Done(Task task) => Assert.True(task.Wait(5000));
 
+    /// <summary>Runs the action with the services out of reach: a port on this machine that nothing serves.</summary>
+    protected static void Offline(Action action)
+    {
+        var servicesUrl = Environment.GetEnvironmentVariable("LORVINIX_SERVICES_URL");
+        Environment.SetEnvironmentVariable("LORVINIX_SERVICES_URL", "http://127.0.0.1:1");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LORVINIX_SERVICES_URL", servicesUrl);
+        }
+    }
+
     protected static T Done<T>(Task<T> task)
     {
         Done((Task)task);
@@ -152,6 +167,14 @@ public abstract class AppTest : IMvxViewPresenter, IUserInteraction, IMvxWebBrow
 
     public void TakePicture(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled) =>
         pictureAvailable(new MemoryStream(new byte[] { 4, 5 }));
+}
+
+/// <summary>A UI thread that is busy: what the app posts to it never runs.</summary>
+class BusyContext : SynchronizationContext
+{
+    public override void Post(SendOrPostCallback d, object state)
+    {
+    }
 }
 
 /// <summary>The pronunciation service on this machine: audio for λόγος (as the cards and the

@@ -50,6 +50,8 @@ public class TutorialAndSettingsTests : AppTest
             "End Have fun!: Tap anywhere to get back to your list of card stacks.:",
         }, frames);
         Assert.Equal(AudioServer.Audio, tutorial.AudioBuffer);
+        Offline(() => tutorial.PronunciationCommand.Execute(null));
+        Assert.Null(tutorial.AudioBuffer);
     }
 
     [Fact]

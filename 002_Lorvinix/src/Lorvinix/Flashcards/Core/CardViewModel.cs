@@ -246,17 +246,24 @@ namespace Lorvinix.Flashcards.Core
             if (string.IsNullOrEmpty(m_audioUrl))
                 return;
 
-            using (HttpWebResponse response = await HttpWebRequestUtility.GetHttpResponseAsync((HttpWebRequest) WebRequest.Create(m_audioUrl)))
+            try
             {
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse response = await HttpWebRequestUtility.GetHttpResponseAsync((HttpWebRequest) WebRequest.Create(m_audioUrl)))
                 {
-                    using (Stream stream = response.GetResponseStream())
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        AudioBuffer = stream.ReadAllBytes();
+                        using (Stream stream = response.GetResponseStream())
+                        {
+                            AudioBuffer = stream.ReadAllBytes();
+                        }
                     }
+                    else
+                        AudioBuffer = null;
                 }
-                else
-                    AudioBuffer = null;
+            }
+            catch (WebException)
+            {
+                AudioBuffer = null;
             }
         }
 
@@ -265,17 +272,24 @@ namespace Lorvinix.Flashcards.Core
             if (string.IsNullOrEmpty(AudioUrl))
                 return;
 
-            using (HttpWebResponse response = HttpWebRequestUtility.GetHttpResponse((HttpWebRequest) WebRequest.Create(AudioUrl)))
+            try
             {
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse response = HttpWebRequestUtility.GetHttpResponse((HttpWebRequest) WebRequest.Create(AudioUrl)))
                 {
-                    using (Stream stream = response.GetResponseStream())
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        AudioBuffer = stream.ReadAllBytes();
+                        using (Stream stream = response.GetResponseStream())
+                        {
+                            AudioBuffer = stream.ReadAllBytes();
+                        }
                     }
+                    else
+                        AudioBuffer = null;
                 }
-                else
-                    AudioBuffer = null;
+            }
+            catch (WebException)
+            {
+                AudioBuffer = null;
             }
         }
     }

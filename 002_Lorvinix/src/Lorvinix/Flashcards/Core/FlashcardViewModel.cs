@@ -356,14 +356,15 @@ namespace Lorvinix.Flashcards.Core
         private void UpdateAudioProperties()
         {
             ResetAudioProperties();
-            CheckForInternetConnection();
+            if (AudioUrl != null)
+                CheckForInternetConnection();
         }
 
         private void ResetAudioProperties()
         {
             m_audioBuffer = null;
             HasPronunciation = false;
-            AudioUrl = CurrentItem.AudioUrl.AbsoluteUri;
+            AudioUrl = CurrentItem?.AudioUrl?.AbsoluteUri;
         }
 
         private async void CheckForInternetConnection()
@@ -495,7 +496,8 @@ namespace Lorvinix.Flashcards.Core
             {
                 m_statistics.EntriesMemorized++;
             }
-            else if (e.Memorization == MemorizationResult.MissedCompletely && e.OldMemorization == MemorizationResult.KnewBackward)
+            else if (e.Memorization == MemorizationResult.MissedCompletely
+                && (e.OldMemorization == MemorizationResult.KnewForward || e.OldMemorization == MemorizationResult.KnewBackward))
             {
                 m_statistics.EntriesMemorized--;
             }
