@@ -47,14 +47,20 @@ public class StackTests : AppTest
     {
         var stacks = SignedInWith(Lists);
 
+        // With a search text, row 0 is the first stack it shows.
+        stacks.SearchTextField = "gam";
         stacks.DeleteItemAt(0);
-        Assert.Equal(new[] { "Alpha list", "\"Gamma\" list", "The Beta list" }, Titles(stacks));
+        Assert.False(File.Exists(Path.Combine(Documents, "c.wordlist")));
+        Assert.Equal(new[] { "Tutorial: Using Flashcards", "Alpha list", "The Beta list" }, Titles(stacks));
+
+        stacks.DeleteItemAt(0);
+        Assert.Equal(new[] { "Alpha list", "The Beta list" }, Titles(stacks));
         stacks.DeleteItemAt(0);
         Assert.False(File.Exists(Path.Combine(Documents, "a.wordlist")));
-        Assert.Equal(new[] { "\"Gamma\" list", "The Beta list" }, Titles(stacks));
+        Assert.Equal(new[] { "The Beta list" }, Titles(stacks));
 
         Start();
-        Assert.Equal(new[] { "\"Gamma\" list", "The Beta list" }, Titles(Last<TabViewModel>().StacksTable));
+        Assert.Equal(new[] { "The Beta list" }, Titles(Last<TabViewModel>().StacksTable));
     }
 
     [Fact]

@@ -112,7 +112,9 @@ public class StudyTests : AppTest
         statistics.ResetStatistics();
         Assert.Equal(("00", "03"), (statistics.EntriesMemorized, statistics.EntriesNotMemorized));
         Start();
-        Assert.Equal("00", Statistics().EntriesMemorized);
+        var reopened = Statistics();
+        Assert.Equal("00", reopened.EntriesMemorized);
+        Assert.Equal((reopened.AllStatistics, reopened.EstimatedTimeToMastery), (statistics.AllStatistics, statistics.EstimatedTimeToMastery));
     }
 
     [Fact]
@@ -124,6 +126,8 @@ public class StudyTests : AppTest
         cards.PronunciationCommand.Execute(null);
         Assert.True(WaitFor(() => cards.AudioBuffer != null));
         Assert.Equal(AudioServer.Audio, cards.AudioBuffer);
+        Offline(() => cards.PronunciationCommand.Execute(null));
+        Assert.True(WaitFor(() => cards.AudioBuffer == null));
         cards.FlippingCard();
         Assert.True(cards.CurrentPronunciationButtonHidden);
         cards.FlippingCard();
@@ -173,6 +177,14 @@ public class StudyTests : AppTest
         Assert.Equal("(4 of 4)", statistics.EnabledSectionsText);
         var changes = 0;
         statistics.PropertyChanged += (sender, e) => changes += e.PropertyName == "EnabledSectionsText" ? 1 : 0;
+
+        // Closed before its stack has loaded, the view closes all the same.
+        SynchronizationContext.SetSynchronizationContext(new BusyContext());
+        statistics.EnabledSectionsSelectedCommand.Execute(null);
+        var unloaded = Assert.IsType<SectionsViewModel>(Shown.Last());
+        unloaded.Close();
+        Assert.Same(unloaded, Assert.Single(Closed));
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 
         statistics.EnabledSectionsSelectedCommand.Execute(null);
         var sections = Assert.IsType<SectionsViewModel>(Shown.Last());

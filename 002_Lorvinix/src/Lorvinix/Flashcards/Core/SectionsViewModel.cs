@@ -65,7 +65,7 @@ namespace Lorvinix.Flashcards.Core
 		
 		public void Close()
 		{
-			m_stack.SaveEnabledSections();
+			m_stack?.SaveEnabledSections();
 			base.Close(this);
 		}
 

@@ -351,6 +351,7 @@ namespace Lorvinix.Flashcards.Core
         public void ResetStatistics()
         {
             m_stackManager.ResetMemoryStatistics(m_stack.Info.StackId);
+            SetupStatisticsAsync(m_stack.Info.StackId, CancellationToken.None).Wait();
             m_memoryStatistics.EntriesMemorized = 0;
             RaiseChangesOnAllProperties();
         }

@@ -245,10 +245,10 @@ namespace Lorvinix.Flashcards.Core
 		/// <param name="row">Row.</param>
 		public void DeleteItemAt (int row)
 		{
-			if (!TutorialIsDeleted && row == 0)
+			if (StackViewModels[row].IsTutorial)
 			{
 				m_userSettings.TutorialIsDeleted = true;
-				m_allStackInfos.RemoveAt(0);
+				m_allStackInfos.Remove(StackViewModels[row]);
 				UpdateTableData();
 			}
 			else 
