@@ -175,8 +175,6 @@ public class StudyTests : AppTest
         InOrder(Sectioned);
         var statistics = Statistics();
         Assert.Equal("(4 of 4)", statistics.EnabledSectionsText);
-        var changes = 0;
-        statistics.PropertyChanged += (sender, e) => changes += e.PropertyName == "EnabledSectionsText" ? 1 : 0;
 
         // Closed before its stack has loaded, the view closes all the same.
         SynchronizationContext.SetSynchronizationContext(new BusyContext());
@@ -185,6 +183,8 @@ public class StudyTests : AppTest
         unloaded.Close();
         Assert.Same(unloaded, Assert.Single(Closed));
         SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        var changes = 0;
+        statistics.PropertyChanged += (sender, e) => changes += e.PropertyName == "EnabledSectionsText" ? 1 : 0;
 
         statistics.EnabledSectionsSelectedCommand.Execute(null);
         var sections = Assert.IsType<SectionsViewModel>(Shown.Last());
