@@ -106,7 +106,7 @@ namespace FlashCards
             // Stopping both storyboards releases their hold on the border's opacity, and Begin
             // then restarts the fade-in from 0. The card is turned back to its question side
             // before it becomes visible.
-            StoryboardTrash.Seek(TimeSpan.Parse("0"));
+            StoryboardTrash.Seek(TimeSpan.Zero);
             StoryboardTrash.Stop();
 
             StoryboardNewCard.Seek(TimeSpan.Zero);

@@ -107,9 +107,9 @@ namespace FlashCards
             }
         }
 
-        public void NextQuestion(bool increaseTotalAnswers)
+        public void NextQuestion(bool incrementTotal)
         {
-            if (increaseTotalAnswers)
+            if (incrementTotal)
             {
                 NumberOfQuestionsGiven++;
             }
