@@ -30,7 +30,7 @@ namespace Flashcards
         /// Xamarin.Android needs this handle-based constructor so the runtime can wrap an existing
         /// Java instance of this class.
         /// </summary>
-        public Application(IntPtr handle, Android.Runtime.JniHandleOwnership transer) : base(handle, transer)
+        public Application(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
         {
 
         }
@@ -64,11 +64,11 @@ namespace Flashcards
 
             //This is the implementation class
             //It provides the Android implementation of ApplicationData
-            ApplicationDataImplementation mObj = new ApplicationDataImplementation();
+            ApplicationDataImplementation applicationData = new ApplicationDataImplementation();
 
 
             //This object is the object that prepares our app data for loading
-            DataManager dataManager = new DataManager(mObj, dsPersistence);
+            DataManager dataManager = new DataManager(applicationData, dsPersistence);
 
             //This starts loading the app data
             dataManager.Connect();

@@ -4,12 +4,13 @@ using System.Linq;
 using SQLite;
 using Polly;
 using Polly.Retry;
+using Flashcards.Core.Utility;
 
 namespace Flashcards.Core.Persistence;
 
 public class DSDatabaseContext
 {
-    public DSPersistence.DSDatabaseInstance Default => this["_DEFAULT_"];
+    public DSPersistence.DSDatabaseInstance Default => this[Constants.DbDefaultContext];
 
     public DSPersistence.DSDatabaseInstance this[string contextName] =>
         new DSPersistence.DSDatabaseInstance(contextName);
@@ -28,7 +29,7 @@ public class DSPersistence
 
     public DSDatabaseContext Context => dbContext;
 
-    public void SetDB(string dbPath, string contextName = "_DEFAULT_")
+    public void SetDB(string dbPath, string contextName = Constants.DbDefaultContext)
     {
         dbPathHolder[contextName] = dbPath;
     }
