@@ -195,10 +195,9 @@ namespace Lorvinix.Flashcards.Core
                 return null;
 
             BackgroundImagePath = null;
-            var imageFolder = c_imageFolder;
-            m_fileStore.EnsureFolderExists(imageFolder);
+            m_fileStore.EnsureFolderExists(c_imageFolder);
 
-            var imagePath = m_fileStore.PathCombine(imageFolder, c_imageFileName);
+            var imagePath = m_fileStore.PathCombine(c_imageFolder, c_imageFileName);
             m_fileStore.WriteFile(imagePath, PictureBytes);
 
             return m_fileStore.NativePath(imagePath);

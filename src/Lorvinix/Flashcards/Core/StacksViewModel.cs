@@ -32,7 +32,7 @@ namespace Lorvinix.Flashcards.Core
 		List<StackViewModel> m_allStackInfos;
 		string m_searchTextField;
 		int m_selectedItem;
-		int m_shouldToast = -1;
+		int m_shouldToastItem = -1;
 
 		List<StackViewModel> m_visibleStackViewModels;
 		readonly UserSettingsModel m_userSettings;
@@ -136,10 +136,10 @@ namespace Lorvinix.Flashcards.Core
 		public static string SelectedItemProperty = "SelectedItem";
 
 		public int ShouldToastItem {
-			get { return m_shouldToast; }
+			get { return m_shouldToastItem; }
 			set { 
-				if (value != m_shouldToast) {
-					m_shouldToast = value;
+				if (value != m_shouldToastItem) {
+					m_shouldToastItem = value;
 					if (value != -1)
 						RaisePropertyChanged (() => ShouldToastItem);
 				}
@@ -288,27 +288,27 @@ namespace Lorvinix.Flashcards.Core
 		/// </summary>
 		void UpdateTableData()
 		{
-			IEnumerable<StackViewModel> enumerable;
+			IEnumerable<StackViewModel> stackViewModels;
 			if (m_stackManager == null)
 			{
-				enumerable = new StackViewModel[0];
+				stackViewModels = new StackViewModel[0];
 			}
 			else
 			{
-				enumerable = m_stackManager.GetStackInfos().Select(stackInfo => new StackViewModel(stackInfo.Title, StackKind.Normal, stackInfo.StackId));
+				stackViewModels = m_stackManager.GetStackInfos().Select(stackInfo => new StackViewModel(stackInfo.Title, StackKind.Normal, stackInfo.StackId));
 			}
 
 			if (!TutorialIsDeleted)
 			{
-				enumerable = enumerable.Append(s_tutorialStackInfo);
+				stackViewModels = stackViewModels.Append(s_tutorialStackInfo);
 			}
 
-			m_allStackInfos = enumerable.OrderBy(item => item.Kind).ThenBy(item => SortTitleUtility.CreateSortTitle(item.Title, Culture.Current.LanguageName)).ToList();
+			m_allStackInfos = stackViewModels.OrderBy(item => item.Kind).ThenBy(item => SortTitleUtility.CreateSortTitle(item.Title, Culture.Current.LanguageName)).ToList();
 
 			StackViewModels = m_allStackInfos;
 		}
 
-		private static readonly StackViewModel s_tutorialStackInfo = new StackViewModel("Tutorial: Using Flashcards", StackKind.Tutorial, (string)null);
+		private static readonly StackViewModel s_tutorialStackInfo = new StackViewModel("Tutorial: Using Flashcards", StackKind.Tutorial, null);
 
 		MvxCommand m_addCommand;
 	}

@@ -34,14 +34,14 @@ namespace Lorvinix.Flashcards.WordLists
 					resourceFileName = m_entry.LemmaText;
 				else
 					resourceFileName = m_entry.LemmaDisplay;
-			    var url = c_pronunciationUrlPefix + resourceFileName;
+			    var url = c_pronunciationUrlPrefix + resourceFileName;
                 return new Uri(url);
 			}
 		}
 
 		internal WordListEntry Entry => m_entry;
 
-	    const string c_pronunciationUrlPefix = "https://api.example/v1/Guide/GetPronunciation?lemma=";
+	    const string c_pronunciationUrlPrefix = "https://api.example/v1/Guide/GetPronunciation?lemma=";
 		readonly WordListEntry m_entry;
 	}
 }

@@ -101,9 +101,7 @@ namespace Lorvinix.Flashcards.WordLists
 
 		void SetEnabledSections(ISet<string> sections)
 		{
-			var wordListSections = new WordListEnabledSections
-				{
-				};
+			var wordListSections = new WordListEnabledSections();
 			if (sections.SetEquals(GetAllSections()))
 				wordListSections.AllSectionsEnabled = true;
 			else
